@@ -10,7 +10,6 @@ using System.Linq;
 using System.Xml;
 using System.Collections;
 using System.Collections.Generic;
-using ClientIntegration = Fenleria.OnePlaceMail.API.ClientIntegration;
 using CoreAPI = Fenleria.OnePlaceMail.API.Core;
 
 namespace InstallerCustomActions
@@ -42,7 +41,7 @@ namespace InstallerCustomActions
                 licenseLocation = Context.Parameters["LicenseLocation"];
                 if (licenseLocation != string.Empty)
                 {
-                    licenseLocation = ClientIntegration.ClientIntegration_Utilities.RemoveMDSUrlFormatting(licenseLocation);
+                    licenseLocation = RemoveMDSUrlFormatting(licenseLocation);
 
                     if (licenseLocation.ToLower().EndsWith(".aspx") == true)
                     {
@@ -90,7 +89,7 @@ namespace InstallerCustomActions
                 settingsLocation = Context.Parameters["SettingsUrl"];
                 if (settingsLocation != string.Empty)
                 {
-                    settingsLocation = ClientIntegration.ClientIntegration_Utilities.RemoveMDSUrlFormatting(settingsLocation);
+                    settingsLocation = RemoveMDSUrlFormatting(settingsLocation);
                     opmMachineConfig.SettingsUrl = settingsLocation;
                 }
             }

@@ -19,9 +19,15 @@ public static class InstallUtil
         }
 
         bool uninstall = args.Contains("/u");
-        // Mono's InstallContext keeps the leading "/" in its keys, where .NET's drops it.
-        string[] parameters = args.Take(args.Length - 1).Where(a => a != "/u")
-            .Select(a => a.StartsWith("/") ? a.Substring(1) : a).ToArray();
+        // Mono's InstallContext keeps the leading "/" in its keys and turns "yes" and "1" into
+        // "true"; .NET's drops the "/" and keeps each value as given, so the parameters are set here.
+        InstallContext context = new InstallContext();
+        foreach (string argument in args.Take(args.Length - 1).Where(a => a != "/u"))
+        {
+            string[] pair = argument.TrimStart('/').Split(new[] { '=' }, 2);
+            context.Parameters[pair[0]] = pair.Length > 1 ? pair[1] : string.Empty;
+        }
+
         try
         {
             foreach (Type type in Assembly.LoadFrom(args[args.Length - 1]).GetTypes())
@@ -33,7 +39,7 @@ public static class InstallUtil
                 }
 
                 Installer installer = (Installer)Activator.CreateInstance(type);
-                installer.Context = new InstallContext(null, parameters);
+                installer.Context = context;
                 if (uninstall)
                 {
                     installer.Uninstall(new Hashtable());
