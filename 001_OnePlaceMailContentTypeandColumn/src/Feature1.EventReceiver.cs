@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Microsoft.SharePoint;
-using Microsoft.SharePoint.Administration;
-using Microsoft.SharePoint.Security;
 
 namespace OnePlaceMail_Content_Type_and_Columns.Features.Feature1
 {
