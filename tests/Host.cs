@@ -5,7 +5,7 @@ using Xunit;
 // Runs the installer host stand-in as setup runs it, in a child process, and returns its output.
 static class Host
 {
-    public static string Run(string environment, string assembly, params string[] args)
+    public static string Run(string registryFile, string assembly, params string[] args)
     {
         string here = System.AppDomain.CurrentDomain.BaseDirectory;
         ProcessStartInfo start = new ProcessStartInfo("mono",
@@ -14,9 +14,9 @@ static class Host
         start.RedirectStandardOutput = true;
         start.RedirectStandardError = true;
         start.EnvironmentVariables["MONO_IOMAP"] = "all";
-        if (environment != null)
+        if (registryFile != null)
         {
-            start.EnvironmentVariables["REGISTRY_FILE"] = environment;
+            start.EnvironmentVariables["REGISTRY_FILE"] = registryFile;
         }
         using (Process process = Process.Start(start))
         {

@@ -7,10 +7,11 @@ public class InstallerCustomActionsTests
 {
     readonly string targetDir = Host.NewFolder();
     readonly string outlook = Host.NewFolder();
-    string registry;
+    readonly string registry;
 
     public InstallerCustomActionsTests()
     {
+        registry = targetDir + "registry.reg";
         File.WriteAllText(outlook + "Outlook.exe.manifest", "<assembly xmlns=\"urn:schemas-microsoft-com:asm.v1\" manifestVersion=\"1.0\" />");
         Registry(InstallRoot("WOW6432Node\\", outlook));
     }
@@ -22,7 +23,6 @@ public class InstallerCustomActionsTests
 
     void Registry(string keys)
     {
-        registry = targetDir + "registry.reg";
         File.WriteAllText(registry, "Windows Registry Editor Version 5.00\n\n" + keys);
     }
 
