@@ -41,6 +41,18 @@ public class Feature1EventReceiverTests
     }
 
     [Fact]
+    public void SiteAndRootWebStayOpenForSharePoint()
+    {
+        masterPages.RootFolder.Files.Add("OnePlaceMail.master", new byte[0]);
+        Feature1EventReceiver receiver = new Feature1EventReceiver();
+
+        receiver.FeatureActivated(properties);
+        Assert.NotNull(site.RootWeb.GetFile("_catalogs/masterpage/OnePlaceMail.master"));
+        receiver.FeatureDeactivating(properties);
+        Assert.Equal(0, site.GetCatalog(SPListTemplateType.MasterPageCatalog).Items.Count);
+    }
+
+    [Fact]
     public void DeactivationDeletesOnlyTheFeaturesFiles()
     {
         masterPages.RootFolder.Files.Add("OnePlaceMail.master", new byte[0]);

@@ -100,6 +100,18 @@ public class InstallerCustomActionsTests
         Assert.Empty(root.Nodes());
     }
 
+    [Fact]
+    public void UninstallKeepsCommonControlsThatTheManifestHadBeforeInstall()
+    {
+        File.WriteAllText(outlook + "Outlook.exe.manifest", "<assembly xmlns=\"urn:schemas-microsoft-com:asm.v1\" manifestVersion=\"1.0\"><dependency><dependentAssembly>"
+            + "<assemblyIdentity name=\"Microsoft.Windows.Common-Controls\" version=\"6.0.0.0\" /></dependentAssembly></dependency></assembly>");
+
+        Run("/OutlookVersion=2010");
+        Run("/u", "/OutlookVersion=2010");
+
+        Assert.True(HasCommonControls(outlook));
+    }
+
     [Theory]
     [InlineData(false)]
     [InlineData(true)]

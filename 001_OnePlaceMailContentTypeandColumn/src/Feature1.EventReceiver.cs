@@ -16,7 +16,8 @@ namespace OnePlaceMail_Content_Type_and_Columns.Features.Feature1
 	{
 		/// <summary>
 		/// The feature is scoped to a site collection, so Parent is an SPSite. Any failure while
-		/// preparing the master page is swallowed so activation still completes.
+		/// preparing the master page is swallowed so activation still completes. SharePoint owns the
+		/// site and its root web and goes on using them, so they are not disposed here.
 		/// </summary>
 		public override void FeatureActivated(SPFeatureReceiverProperties properties)
 		{
@@ -47,17 +48,12 @@ namespace OnePlaceMail_Content_Type_and_Columns.Features.Feature1
                 catch (Exception ex)
                 {
                 }
-                finally
-                {
-                    site.Dispose();
-                    rootWeb.Dispose();
-                }
             }
 		}
 
 		/// <summary>
 		/// Removes the saved email library template and the master page this feature relies on.
-		/// Both galleries belong to the site collection.
+		/// Both galleries belong to the site collection, which SharePoint owns and disposes.
 		/// </summary>
 		public override void FeatureDeactivating(SPFeatureReceiverProperties properties)
 		{
@@ -65,21 +61,14 @@ namespace OnePlaceMail_Content_Type_and_Columns.Features.Feature1
 
             if (site != null)
             {
-                try
-                {
-                    // Delete all FenleriaOnePlaceMailEmailLibrary.stp files from the list template gallery
-                    SPDocumentLibrary emailTemplatesGallery = (SPDocumentLibrary)site.GetCatalog(SPListTemplateType.ListTemplateCatalog);
-                    // Templates are matched by file name, so every copy with this name is removed.
-                    DeleteTemplates(emailTemplatesGallery, "FenleriaOnePlaceMailEmailLibrary.stp");
+                // Delete all FenleriaOnePlaceMailEmailLibrary.stp files from the list template gallery
+                SPDocumentLibrary emailTemplatesGallery = (SPDocumentLibrary)site.GetCatalog(SPListTemplateType.ListTemplateCatalog);
+                // Templates are matched by file name, so every copy with this name is removed.
+                DeleteTemplates(emailTemplatesGallery, "FenleriaOnePlaceMailEmailLibrary.stp");
 
-                    // Delete all OnePlaceMail.master files from the master page gallery
-                    SPDocumentLibrary masterPageGallery = (SPDocumentLibrary)site.GetCatalog(SPListTemplateType.MasterPageCatalog);
-                    DeleteTemplates(masterPageGallery, "OnePlaceMail.master");
-                }
-                finally
-                {
-                    site.Dispose();
-                }
+                // Delete all OnePlaceMail.master files from the master page gallery
+                SPDocumentLibrary masterPageGallery = (SPDocumentLibrary)site.GetCatalog(SPListTemplateType.MasterPageCatalog);
+                DeleteTemplates(masterPageGallery, "OnePlaceMail.master");
             }
 		}
 

@@ -298,7 +298,10 @@ namespace InstallerCustomActions
                     foreach (System.Xml.XmlNode selectedNode in selectedNodes)
                     {
                         string nodeVersion = CoreAPI.Utilities.GetXmlNodeAttributeValue(selectedNode, "version", "");
-                        if (nodeVersion == "6.0.0.0")
+                        // Only the dependency that install added, right after its marker comment,
+                        // is removed; one that the manifest held before install stays.
+                        XmlNode marker = selectedNode.ParentNode.ParentNode.PreviousSibling;
+                        if (nodeVersion == "6.0.0.0" && marker is XmlComment && marker.Value == "Added by OnePlaceMail for support of msg preview in Outlook")
                         {
                             // The assemblyIdentity sits inside dependentAssembly inside
                             // dependency, so two ParentNode steps reach the dependency element
@@ -421,8 +424,8 @@ namespace InstallerCustomActions
                         string regKeyValue = GetRegistryKeyValue(regKeyName, "Path");
                         string manifestPath_BackUp = regKeyValue + "OnePlaceMail_BackUp_Outlook.exe.manifest";
                         string manifestPath_original = regKeyValue + "Outlook.exe.manifest";
-                        // The backup's presence is the only sign that install edited this
-                        // manifest; without it the manifest is left alone.
+                        // Install backs up the manifest even when it already held the dependency,
+                        // so the backup only says install ran; without it the manifest is left alone.
                         if (FileExists(manifestPath_BackUp) == true)
                         {
                             // The backup is deleted and the manifest edited in place to drop the

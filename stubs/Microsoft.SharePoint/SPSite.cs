@@ -1,5 +1,6 @@
 // Stand-in for SharePoint's site collection and site (Microsoft.SharePoint), held in memory: a
-// site collection with a master page gallery and a list template gallery.
+// site collection with a master page gallery and a list template gallery. A disposed site or web
+// throws when it is used.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +20,7 @@ namespace Microsoft.SharePoint
             { SPListTemplateType.MasterPageCatalog, new SPDocumentLibrary("_catalogs/masterpage") },
             { SPListTemplateType.ListTemplateCatalog, new SPDocumentLibrary("_catalogs/lt") }
         };
+        bool disposed;
 
         public SPSite()
         {
@@ -29,6 +31,7 @@ namespace Microsoft.SharePoint
 
         public SPList GetCatalog(SPListTemplateType typeCatalog)
         {
+            if (disposed) throw new ObjectDisposedException("SPSite");
             return catalogs[typeCatalog];
         }
 
@@ -37,15 +40,16 @@ namespace Microsoft.SharePoint
             return catalogs.Values.SelectMany(list => list.AllItems);
         }
 
-        // Nothing to free in memory, so the site stays readable
         public void Dispose()
         {
+            disposed = true;
         }
     }
 
     public class SPWeb : IDisposable
     {
         readonly SPSite site;
+        bool disposed;
 
         internal SPWeb(SPSite site)
         {
@@ -55,11 +59,13 @@ namespace Microsoft.SharePoint
         // The file at this site-relative URL, or null when there is none
         public SPFile GetFile(string strUrl)
         {
+            if (disposed) throw new ObjectDisposedException("SPWeb");
             return site.AllItems().Select(item => item.File).FirstOrDefault(file => file.Url == strUrl);
         }
 
         public void Dispose()
         {
+            disposed = true;
         }
     }
 }
