@@ -196,8 +196,9 @@ namespace InstallerCustomActions
                             
                         }
                     }
-                    catch (Exception)
+                    catch (Exception err)
                     {
+                        CoreAPI.OPMLog.RecordErrorLogMessage(CoreAPI.OPMLogMessageType.Error, CoreAPI.OPMLogMessageAction.Execute, "Error modifying Outlook manifest", err);
                     }
                 }
             }
@@ -476,6 +477,9 @@ namespace InstallerCustomActions
             System.Text.StringBuilder lpData,
             ref int lpcbData);
 
+        [DllImport("advapi32.dll")]
+        public static extern int RegCloseKey(UIntPtr hKey);
+
         UIntPtr retRegHive(string strHive)
         {
             switch (strHive)
@@ -575,6 +579,7 @@ namespace InstallerCustomActions
                 intLen = strBuilder.Capacity;
 
                 RegQueryValueEx_DllImport(hkResult, strData, 0, out uintType, strBuilder, ref intLen);
+                RegCloseKey(hkResult);
                 return strBuilder.ToString();
             }
             else

@@ -104,9 +104,13 @@ namespace RegisterFolderHomePageInstaller
                     {
                         p.Start();
                         // Waiting keeps each regasm run finished before the next starts and before
-                        // setup continues. The exit code is never checked, so a failed
-                        // registration does not stop installation.
+                        // setup continues. A failed registration stops installation; a failed
+                        // unregistration does not stop uninstall, so a removed library can't block it.
                         p.WaitForExit();
+                        if (p.ExitCode != 0 && parameters != "/u")
+                        {
+                            throw new InstallException(string.Format("{0} {1} failed with exit code {2}", regasmPath, startInfo.Arguments, p.ExitCode));
+                        }
                     }
                 }
             }

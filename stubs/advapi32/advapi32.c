@@ -1,5 +1,5 @@
-/* Stand-in for the two registry calls of Windows' advapi32.dll that OPMRegistryOperations makes
-   (RegOpenKeyEx, RegQueryValueEx), built as libadvapi32.so for Mono. It answers from a text file
+/* Stand-in for the registry calls of Windows' advapi32.dll that OPMRegistryOperations makes
+   (RegOpenKeyEx, RegQueryValueEx, RegCloseKey), built as libadvapi32.so for Mono. It answers from a text file
    in regedit form named by REGISTRY_FILE: a [HKEY_LOCAL_MACHINE\Software\...] line opens a key,
    "Name"="data" lines under it give its string values, taken as written. */
 #include <stdint.h>
@@ -86,4 +86,10 @@ int RegQueryValueEx(uintptr_t key, const char *name, int reserved, uint32_t *typ
     if (file)
         fclose(file);
     return status;
+}
+
+int RegCloseKey(uintptr_t key)
+{
+    free((void *)key);
+    return 0;
 }
