@@ -30,7 +30,7 @@ namespace InstallerCustomActions
             CoreAPI.OPMMachineConfig opmMachineConfig = new CoreAPI.OPMMachineConfig();
             string licenseLocation = null;
             string settingsLocation = null;
-            string addInVersion = string.Empty;
+            string outlookVersion = string.Empty;
             bool modifyOutlookManifest = true;
             int position;
 
@@ -74,10 +74,10 @@ namespace InstallerCustomActions
             //Modify Outlook addin manifest
             if (Context.Parameters.ContainsKey("ModifyOutlookManifest"))
             {
-                string temp = Context.Parameters["ModifyOutlookManifest"];
+                string modifyOutlookManifestValue = Context.Parameters["ModifyOutlookManifest"];
                 // Only "false" in any case turns off the manifest change; it is on by default and
                 // for any other value.
-                if (temp != string.Empty && temp.ToLower() == "false")
+                if (modifyOutlookManifestValue != string.Empty && modifyOutlookManifestValue.ToLower() == "false")
                 {
                     modifyOutlookManifest = false;
                 }
@@ -122,10 +122,10 @@ namespace InstallerCustomActions
             //OUtlook Version Installed
             if (Context.Parameters.ContainsKey("OutlookVersion"))
             {
-                addInVersion = Context.Parameters["OutlookVersion"];
-                if (addInVersion != string.Empty)
+                outlookVersion = Context.Parameters["OutlookVersion"];
+                if (outlookVersion != string.Empty)
                 {
-                    opmMachineConfig.OutlookVersion = addInVersion;
+                    opmMachineConfig.OutlookVersion = outlookVersion;
                 }
             }
 
@@ -156,12 +156,12 @@ namespace InstallerCustomActions
             {
                 // Only Outlook 2007 (12.0) and 2010 (14.0) get the manifest change; any other
                 // version skips it.
-                if (addInVersion == "2010" || addInVersion == "2007")
+                if (outlookVersion == "2010" || outlookVersion == "2007")
                 {
                     try
                     {
                         string officeKeyVersion = string.Empty;
-                        if (addInVersion == "2010")
+                        if (outlookVersion == "2010")
                         {
                             officeKeyVersion = "14.0";
                         }
@@ -307,11 +307,11 @@ namespace InstallerCustomActions
                             // The assemblyIdentity sits inside dependentAssembly inside
                             // dependency, so two ParentNode steps reach the dependency element
                             // that is removed from the root.
-                            XmlNode nodedependentAssembly_Windows_Common_Controls = selectedNode.ParentNode.ParentNode;
-                            nodedependentAssembly_Windows_Common_Controls.RemoveAll();
+                            XmlNode dependencyNode = selectedNode.ParentNode.ParentNode;
+                            dependencyNode.RemoveAll();
                             // RemoveChild only succeeds when the dependency is a direct child of
                             // the root; a nested match makes this call throw.
-                            doc.DocumentElement.RemoveChild(nodedependentAssembly_Windows_Common_Controls);
+                            doc.DocumentElement.RemoveChild(dependencyNode);
 
                             foreach (XmlNode node in doc.DocumentElement.ChildNodes)
                             {
@@ -401,19 +401,19 @@ namespace InstallerCustomActions
         /// </summary>
         public override void Uninstall(IDictionary savedState)
         {
-            string addInVersion = string.Empty;
+            string outlookVersion = string.Empty;
 
             //OUtlook Version Installed
             if (Context.Parameters.ContainsKey("OutlookVersion"))
             {
-                addInVersion = Context.Parameters["OutlookVersion"];
-                if (addInVersion != string.Empty)
+                outlookVersion = Context.Parameters["OutlookVersion"];
+                if (outlookVersion != string.Empty)
                 {
                     //Modify Outlook manifest for Preview during Uninstall. Applicable for Outlook 2007 and 2010 only
-                    if (addInVersion == "2010" || addInVersion == "2007")
+                    if (outlookVersion == "2010" || outlookVersion == "2007")
                     {
                         string officeKeyVersion = string.Empty;
-                        if (addInVersion == "2010")
+                        if (outlookVersion == "2010")
                         {
                             officeKeyVersion = "14.0";
                         }
@@ -469,7 +469,7 @@ namespace InstallerCustomActions
             out UIntPtr hkResult);
 
         [DllImport("advapi32.dll", EntryPoint = "RegQueryValueEx")]
-        public static extern int RegQueryValueEx_DllImport(
+        public static extern int RegQueryValueEx(
             UIntPtr hKey,
             string lpValueName,
             int lpReserved,
@@ -546,7 +546,7 @@ namespace InstallerCustomActions
             }
         }
 
-        public string RegFind(string strKey, string strData, int osBit)
+        public string RegFind(string strKey, string strValueName, int osBit)
         {
             //For eg: RegFind("HKEY_LOCAL_MACHINE\\Software\\x\\y\\","Locator_FileName")
             //will give the value of the registry entry Locator_FileName - whose path is given
@@ -578,7 +578,7 @@ namespace InstallerCustomActions
                 // read, and the status of RegQueryValueEx is not checked.
                 intLen = strBuilder.Capacity;
 
-                RegQueryValueEx_DllImport(hkResult, strData, 0, out uintType, strBuilder, ref intLen);
+                RegQueryValueEx(hkResult, strValueName, 0, out uintType, strBuilder, ref intLen);
                 RegCloseKey(hkResult);
                 return strBuilder.ToString();
             }
