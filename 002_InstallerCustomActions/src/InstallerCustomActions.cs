@@ -390,9 +390,7 @@ namespace InstallerCustomActions
 
         public static string RemoveMDSUrlFormatting(string url)
         {
-            string strRetUrl = string.Empty;
-            strRetUrl = url.Replace("/_layouts/15/start.aspx#", "");
-            return strRetUrl;
+            return url.Replace("/_layouts/15/start.aspx#", "");
         }
 
         /// <summary>
@@ -449,7 +447,7 @@ namespace InstallerCustomActions
         /// <summary>
         /// KEY_READ; one of the WOW64 flags is added to pick the 32-bit or 64-bit registry view.
         /// </summary>
-        int KEY_READ = 131097;
+        int KEY_READ = 0x20019;
         int KEY_WOW64_32KEY = 0x0200;
         int KEY_WOW64_64KEY = 0x0100;
         static UIntPtr HKEY_CLASSES_ROOT = new UIntPtr(0x80000000);
